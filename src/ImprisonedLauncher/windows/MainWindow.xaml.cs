@@ -384,6 +384,7 @@ namespace ImprisonedLauncher.windows
                     System.Windows.Forms.MessageBox.Show("Installation failed.", "Error",
                         System.Windows.Forms.MessageBoxButtons.OK,
                         System.Windows.Forms.MessageBoxIcon.Error);
+                else if (bCreateShortcut) Installation.CreateDesktopShortcut();
             }
             catch (SecurityException sec) when (sec.Message.Contains("registry access"))
             {
