@@ -1,5 +1,6 @@
 // Stand-in for the launcher's three servers: the update server and the WordPress blog on one HTTP port,
 // the game server on a TCP port, all on 127.0.0.1 only, serving the files under data/.
+// The HTTP port is named localhost, which Windows lets a user listen on without administrator rights.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -25,7 +26,7 @@ public static class StandInServers
 		ZipFile.CreateFromDirectory(Path.Combine(_dataPath, "client"), clientZipPath);
 
 		HttpListener httpListener = new HttpListener();
-		httpListener.Prefixes.Add($"http://127.0.0.1:{httpPort}/");
+		httpListener.Prefixes.Add($"http://localhost:{httpPort}/");
 		httpListener.Start();
 		_ = Task.Run(async () =>
 		{
@@ -39,7 +40,7 @@ public static class StandInServers
 			while (true) (await gameListener.AcceptTcpClientAsync()).Close();
 		});
 
-		string url = $"http://127.0.0.1:{httpPort}/";
+		string url = $"http://localhost:{httpPort}/";
 		return JsonSerializer.Serialize(
 			new { UpdateServerUrl = url, BlogUrl = url, GameServerHost = "127.0.0.1", GameServerPort = gamePort },
 			new JsonSerializerOptions { WriteIndented = true });
