@@ -21,6 +21,8 @@ public static class BinariesDownloader
 	private static readonly string _launcherTempFilePath = Path.Combine(Path.GetTempPath(), "Imprisoned_" + LauncherExecutable);
 	private static string _downloadedGameVersion = "";
 
+	private static string InstallLocation => Installation.GetRegistryValue("InstallLocation") ?? "";
+
 	public static async Task<string> GetLastLauncherVersionFromServer()
 	{
 		return (await _httpClient.GetStringAsync(Settings.UpdateServerUrl + "launcher/version.txt")).Trim();
@@ -52,12 +54,12 @@ public static class BinariesDownloader
 
 	public static bool GameBinaryExistAtRegistryKeyPath()
 	{
-		return File.Exists(Path.Combine(Installation.GetRegistryValue("InstallLocation") ?? "", GameExecutable));
+		return File.Exists(Path.Combine(InstallLocation, GameExecutable));
 	}
 
 	public static bool LauncherBinaryExistAtRegistryKeyPath()
 	{
-		return File.Exists(Path.Combine(Installation.GetRegistryValue("InstallLocation") ?? "", LauncherExecutable));
+		return File.Exists(Path.Combine(InstallLocation, LauncherExecutable));
 	}
 
 	public static async Task DownloadLastClient(ProgressBar progressBar, TextBlock progressLabel, CancellationToken cancellationToken)
@@ -105,11 +107,10 @@ public static class BinariesDownloader
 	{
 		try
 		{
-			string installLocation = Installation.GetRegistryValue("InstallLocation")!;
-			Process.Start(new ProcessStartInfo
+						Process.Start(new ProcessStartInfo
 			{
-				FileName = Path.Combine(installLocation, GameExecutable),
-				WorkingDirectory = installLocation
+				FileName = Path.Combine(InstallLocation, GameExecutable),
+				WorkingDirectory = InstallLocation
 			});
 			return true;
 		}
@@ -123,7 +124,7 @@ public static class BinariesDownloader
 
 	public static async Task CopyLauncherFromTempToInstallPath()
 	{
-		string destination = Path.Combine(Installation.GetRegistryValue("InstallLocation")!, LauncherExecutable);
+		string destination = Path.Combine(InstallLocation, LauncherExecutable);
 		await Task.Run(() => File.Copy(_launcherTempFilePath, destination, true));
 	}
 
