@@ -144,7 +144,7 @@ namespace ImprisonedLauncher.windows
             ShowGrayscaleBackground(true);
             new InstallationWindow((bInstall, bCreateShortcut) =>
             {
-                if (App.IsAdministrator)
+                if (bInstall && App.IsAdministrator)
                 {
                     // Install via cli (admin permissions)
                     if (bCreateShortcut) App.RunProgramAgain(true, new[] { "--install", "--install_shortcut" });
