@@ -12,9 +12,9 @@ public partial class InstallationWindow
 
 	public delegate void OnInstallDelegate(bool bInstall, bool bCreateShortcut);
 
-	public InstallationWindow(OnInstallDelegate onClosedSettingWindow)
+	public InstallationWindow(OnInstallDelegate onClosedInstallationWindow)
 	{
-		OnClosedInstallationWindow = onClosedSettingWindow;
+		OnClosedInstallationWindow = onClosedInstallationWindow;
 		InitializeComponent();
 	}
 
@@ -79,11 +79,11 @@ public partial class InstallationWindow
 				ulong bytesAvailable = Installation.GetAvailableBytesInDisk(diskLetter);
 
 				const double byte_to_gigabytes = 1024.0 * 1024.0 * 1024.0;
-				double convertToGigaBytesAvailable = System.Convert.ToDouble(bytesAvailable) / byte_to_gigabytes;
+				double gigaBytesAvailable = bytesAvailable / byte_to_gigabytes;
 				ulong requiredBytes = await BinariesDownloader.GetLastGameBytesSizeFromServer();
-				double convertedGigaBytesRequired = System.Convert.ToDouble(requiredBytes) / byte_to_gigabytes;
+				double gigaBytesRequired = requiredBytes / byte_to_gigabytes;
 
-				if (convertToGigaBytesAvailable >= convertedGigaBytesRequired)
+				if (gigaBytesAvailable >= gigaBytesRequired)
 				{
 					SpaceAvailableLabel.Visibility = Visibility.Visible;
 					SpaceRequiredLabel.Visibility = Visibility.Visible;
@@ -91,8 +91,8 @@ public partial class InstallationWindow
 
 					InstallButton.IsEnabled = true;
 
-					SpaceAvailableLabel.Text = ((string)Application.Current.Resources["SpaceAvailable"]).Replace("#", $"{convertToGigaBytesAvailable:#.0} GB");
-					SpaceRequiredLabel.Text = ((string)Application.Current.Resources["SpaceRequired"]).Replace("#", $"{convertedGigaBytesRequired:#.0} GB");
+					SpaceAvailableLabel.Text = ((string)Application.Current.Resources["SpaceAvailable"]).Replace("#", $"{gigaBytesAvailable:#.0} GB");
+					SpaceRequiredLabel.Text = ((string)Application.Current.Resources["SpaceRequired"]).Replace("#", $"{gigaBytesRequired:#.0} GB");
 				}
 				else
 				{
