@@ -277,14 +277,13 @@ namespace ImprisonedLauncher.windows
                 }
                 else
                 {
-                    string? LocalInstalledVersion = BinariesDownloader.GetClientInstalledVersion();
+                    string? localInstalledVersion = BinariesDownloader.GetClientInstalledVersion();
                     string serverGameVersion = await BinariesDownloader.GetLastGameVersionFromServer();
 
-                    if (LocalInstalledVersion != serverGameVersion)
+                    if (localInstalledVersion != serverGameVersion)
                     {
-                        string serverGameVersion2 = await BinariesDownloader.GetLastGameVersionFromServer();
                         StatusLabel.Text = (Application.Current.Resources["NewGameVersionAvailable"] as string)
-                            ?.Replace("#", serverGameVersion2);
+                            ?.Replace("#", serverGameVersion);
                         PlayButton.Content = Application.Current.Resources["UpdateGame"] as string;
                         PlayButton.PreviewMouseDown -= MainWindow_PlayClicked;
                         PlayButton.PreviewMouseDown += MainWindow_UpdateGameClicked;
