@@ -107,7 +107,7 @@ public static class BinariesDownloader
 	{
 		try
 		{
-						Process.Start(new ProcessStartInfo
+			Process.Start(new ProcessStartInfo
 			{
 				FileName = Path.Combine(InstallLocation, GameExecutable),
 				WorkingDirectory = InstallLocation
